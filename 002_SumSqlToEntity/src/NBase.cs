@@ -1,0 +1,147 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.Configuration;
+using System.IO;
+
+namespace SumSqlToEntity
+{
+    /// <summary>
+    /// Base for the generators. The server login, output folder and namespace are read from app
+    /// settings once, when the object is constructed.
+    /// </summary>
+    class NBase
+    {
+        private string server;
+        private string uid;
+        private string pwd;
+        private string path;
+        private string name;
+
+        public string Name
+        {
+            get { return name; }
+        }
+        public string Server
+        {
+            get { return server; }
+        }
+        public string Path
+        {
+            get { return path; }
+        }
+
+        public NBase()
+        {
+            server = ConfigurationManager.AppSettings["server"];
+            uid = ConfigurationManager.AppSettings["uid"];
+            pwd = ConfigurationManager.AppSettings["pwd"];
+            path = ConfigurationManager.AppSettings["path"];
+            name = ConfigurationManager.AppSettings["namespace"];
+        }
+
+        protected DataTable GetData(string database, string table)
+        {
+            DataSet d = new DataSet();
+            SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
+            // Missing settings are passed as empty strings rather than null.
+            builder.DataSource = server ?? "";
+            builder.InitialCatalog = database ?? "";
+            builder.UserID = uid ?? "";
+            builder.Password = pwd ?? "";
+            string connString = builder.ConnectionString;
+            // TOP 0 returns no rows. FillSchema reads only column names, types, the primary key
+            // and identity flags.
+            string sqlString = "SELECT TOP 0 * FROM " + table;
+
+            using (SqlConnection conn = new SqlConnection(connString))
+            {
+                SqlDataAdapter a = new SqlDataAdapter(sqlString, conn);
+                a.FillSchema(d, SchemaType.Source, table);
+            }
+            // FillSchema adds one table named after the queried table, so index 0 is that table.
+            return d.Tables[0];
+        }
+
+        protected string GetUpper(string val)
+        {
+            // Only the first character changes: "orders" becomes "Orders". An empty string comes
+            // back unchanged.
+            if (val.Length > 0)
+            {
+                return val.Substring(0, 1).ToUpper() + val.Substring(1);
+            }
+            return val;
+        }
+
+        protected string GetLower(string val)
+        {
+            if (val.Length > 0)
+            {
+                return val.Substring(0, 1).ToLower() + val.Substring(1);
+            }
+            return val;
+        }
+
+        /// <summary>
+        /// Maps CLR type names to C# keywords. Int16 and Int64 also become int, and Decimal becomes
+        /// double. Unlisted names such as DateTime or Guid are returned unchanged.
+        /// </summary>
+        protected string GetType(string type)
+        {
+            switch (type)
+            {
+                case "Int16":
+                case "Int32":
+                case "Int64":
+                    type = "int";
+                    break;
+                case "String":
+                    type = "string";
+                    break;
+                case "Boolean":
+                    type = "bool";
+                    break;
+                case "Decimal":
+                case "Double":
+                    type = "double";
+                    break;
+                case "Byte[]":
+                    type = "byte[]";
+                    break;
+            }
+            return type;
+        }
+
+        /// <summary>
+        /// Int32 gives System.Data.DbType.Int32. Byte[] has no DbType member of that name, so it
+        /// maps to Binary.
+        /// </summary>
+        protected string GetDbType(string type)
+        {
+            switch (type)
+            {
+                case "Byte[]":
+                    type = "System.Data.DbType.Binary";
+                    break;
+                default:
+                    type = "System.Data.DbType." + type;
+                    break;
+            }
+            return type;
+        }
+
+        protected void Save(string path, string content)
+        {
+            // Keeps the folder part before the last backslash. A path without one makes
+            // LastIndexOf return -1, and Substring throws.
+            string p = path.Substring(0, path.LastIndexOf('\\'));
+            if (!Directory.Exists(p))
+            {
+                Directory.CreateDirectory(p);
+            }
+            // Overwrites any existing file.
+            File.WriteAllText(path, content);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace SumSqlToEntity
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    class WinUtil
+    {
+    }
+}
