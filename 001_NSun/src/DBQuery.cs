@@ -230,8 +230,8 @@ namespace NSun
 		{
 			PropertyInfo[] ptab = table.GetType().GetProperties();
 			PropertyInfo[] pt = tag.GetType().GetProperties();
-			// GetKeyColumn returns null when no entity property has IdEntityAttribute, so
-			// ContainsKey below would throw NullReferenceException.
+			// GetKeyColumn is empty when no entity property has IdEntityAttribute, and then no
+			// WHERE condition is added.
 			Dictionary<string, QueryColumn> key = GetKeyColumn(table);
 			Dictionary<string, QueryColumn> identity = GetIDEntityColumn(table);
 			for (int i = 0; i < ptab.Length; i++)
@@ -872,8 +872,7 @@ namespace NSun
 			Dictionary<string, QueryColumn> dickey = GetKeyColumn(table);
 			for (int i = 0; i < ptab.Length; i++)
 			{
-				// Filters on the first key column found; if the table has none, GetKeyColumn
-				// returns null and ContainsKey throws.
+				// Filters on the first key column found; a table with none gets no filter.
 				if (dickey.ContainsKey(ptab[i].Name.ToLower()))
 				{
 					selectsql.Where((QueryColumn)ptab[i].GetValue(table, null) == key);
@@ -957,8 +956,7 @@ namespace NSun
 		public DataTable SelectPageToDataTable(IQueryTable table, int pagesize, int pages)
 		{
 			Dictionary<string, QueryColumn> key = GetKeyColumn(table);
-			// Only the first key column drives paging; with none found, GetKeyColumn returns null
-			// and Values throws.
+			// Only the first key column drives paging; with none found, identity stays null.
 			IEnumerator idkey = key.Values.GetEnumerator();
 			QueryColumn identity = null;
 			if (idkey.MoveNext())
@@ -1143,9 +1141,9 @@ namespace NSun
 					}
 				}
 			}
-			// Returns null, not an empty dictionary, when no key is marked; callers must check
-			// before using the result.
-			return null;
+			// Returns an empty dictionary when no key is marked, so the deletes find no key and
+			// give -1.
+			return new Dictionary<string, QueryColumn>();
 		}
 
 		/// <summary>
