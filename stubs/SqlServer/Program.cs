@@ -64,6 +64,7 @@ namespace SqlServer
 		public byte Scale;
 		public bool Identity;
 		public bool Key;
+		public bool Nullable;
 		public string Table;
 	}
 
@@ -546,13 +547,14 @@ namespace SqlServer
 				columns[i].Identity = s["IsAutoIncrement"] is true;
 				columns[i].Key = s["IsKey"] is true;
 				columns[i].Table = s["BaseTableName"] as string;
+				columns[i].Nullable = !columns[i].Key && !columns[i].Identity;
 			}
 			w.Write((byte)0x81);
 			w.Write((ushort)columns.Length);
 			foreach (Column c in columns)
 			{
 				w.Write(0u);
-				w.Write((ushort)(c.Identity ? 0x11 : 0x09));
+				w.Write((ushort)((c.Identity ? 0x10 : 0) | (c.Nullable ? 0x01 : 0)));
 				w.Write(c.Type);
 				if (c.Type == NVARCHAR || c.Type == BIGVARBINARY)
 				{
@@ -700,7 +702,11 @@ namespace SqlServer
 				w.Write((byte)0);
 				return;
 			}
-			w.Write(c.Length);
+			// A column that is not nullable takes the fixed-length type, with no length byte.
+			if (c.Nullable || c.Type == DECIMALN || c.Type == DATEN || c.Type == GUIDN)
+			{
+				w.Write(c.Length);
+			}
 			switch (c.Type)
 			{
 				case INTN:
