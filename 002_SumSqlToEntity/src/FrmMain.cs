@@ -102,15 +102,15 @@ namespace SumSqlToEntity
         private void SetConfig()
         {
             // The current path and namespace are written back to config.xml and copied into
-            // AppSettings together with the connection values.
+            // NBase.AppSettings together with the connection values.
             xml.SelectSingleNode("root/path").InnerXml = this.txtPath.Text;
             xml.SelectSingleNode("root/namespace").InnerXml = this.txtNamespace.Text;
             xml.Save("config.xml");
-            ConfigurationManager.AppSettings.Set("server", xml.SelectSingleNode("root/server").InnerXml);
-            ConfigurationManager.AppSettings.Set("uid", xml.SelectSingleNode("root/uid").InnerXml);
-            ConfigurationManager.AppSettings.Set("pwd", xml.SelectSingleNode("root/pwd").InnerXml);
-            ConfigurationManager.AppSettings.Set("path", this.txtPath.Text);
-            ConfigurationManager.AppSettings.Set("namespace", this.txtNamespace.Text);
+            NBase.AppSettings.Set("server", xml.SelectSingleNode("root/server").InnerXml);
+            NBase.AppSettings.Set("uid", xml.SelectSingleNode("root/uid").InnerXml);
+            NBase.AppSettings.Set("pwd", xml.SelectSingleNode("root/pwd").InnerXml);
+            NBase.AppSettings.Set("path", this.txtPath.Text);
+            NBase.AppSettings.Set("namespace", this.txtNamespace.Text);
         }
         //加载数据
         private void treeLeft_BeforeExpand(object sender, TreeViewCancelEventArgs e)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.Data;
 using System.Data.SqlClient;
 using System.Configuration;
@@ -31,13 +32,19 @@ namespace SumSqlToEntity
             get { return path; }
         }
 
+        /// <summary>
+        /// The app settings that FrmMain.SetConfig sets. ConfigurationManager.AppSettings itself is
+        /// read-only under Mono, and each read of it there gives a new collection.
+        /// </summary>
+        internal static NameValueCollection AppSettings = new NameValueCollection(ConfigurationManager.AppSettings);
+
         public NBase()
         {
-            server = ConfigurationManager.AppSettings["server"];
-            uid = ConfigurationManager.AppSettings["uid"];
-            pwd = ConfigurationManager.AppSettings["pwd"];
-            path = ConfigurationManager.AppSettings["path"];
-            name = ConfigurationManager.AppSettings["namespace"];
+            server = AppSettings["server"];
+            uid = AppSettings["uid"];
+            pwd = AppSettings["pwd"];
+            path = AppSettings["path"];
+            name = AppSettings["namespace"];
         }
 
         protected DataTable GetData(string database, string table)
@@ -133,9 +140,11 @@ namespace SumSqlToEntity
 
         protected void Save(string path, string content)
         {
-            // Keeps the folder part before the last backslash. A path without one makes
-            // LastIndexOf return -1, and Substring throws.
-            string p = path.Substring(0, path.LastIndexOf('\\'));
+            // The backslashes that the generators join the path with become this system's
+            // separator; then the folder part before the last one is kept. A path without one
+            // makes LastIndexOf return -1, and Substring throws.
+            path = path.Replace('\\', System.IO.Path.DirectorySeparatorChar);
+            string p = path.Substring(0, path.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
             if (!Directory.Exists(p))
             {
                 Directory.CreateDirectory(p);
