@@ -10,7 +10,8 @@ namespace Tests
 {
 	/// <summary>
 	/// Starts the SQL Server stand-in on port 14330 (the port App.config names) over a fresh data
-	/// folder, for every test class of the "server" collection, and stops it after them.
+	/// folder holding the database nsun, for every test class of the "server" collection, and
+	/// stops it after them.
 	/// </summary>
 	public class Server : IDisposable
 	{
@@ -20,19 +21,28 @@ namespace Tests
 
 		public Server()
 		{
-			Directory.CreateDirectory(Data);
-			string dll = Directory.GetFiles(Path.Combine(Repo, "stubs/SqlServer/bin"), "SqlServer.dll", SearchOption.AllDirectories)[0];
-			ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + dll + "\" --port 14330 --data \"" + Data + "\"");
-			start.UseShellExecute = false;
-			start.RedirectStandardOutput = true;
-			start.RedirectStandardError = true;
-			process = Process.Start(start);
-			// The stand-in prints its first line once it listens.
-			process.StandardOutput.ReadLine();
+			process = Start(14330, Data);
 			Database("nsun", "CREATE TABLE orders(id INTEGER PRIMARY KEY AUTOINCREMENT, name nvarchar(50), qty int);"
 				+ " CREATE TABLE notes(body nvarchar(50))",
 				"CREATE PROCEDURE all_orders AS SELECT * FROM orders ORDER BY id",
 				"CREATE PROCEDURE bump AS UPDATE orders SET qty = qty + 1");
+		}
+
+		/// <summary>
+		/// Starts a stand-in on the port over the folder, and returns once it listens.
+		/// </summary>
+		public static Process Start(int port, string data)
+		{
+			Directory.CreateDirectory(data);
+			string dll = Directory.GetFiles(Path.Combine(Repo, "stubs/SqlServer/bin"), "SqlServer.dll", SearchOption.AllDirectories)[0];
+			ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + port + " --data \"" + data + "\"");
+			start.UseShellExecute = false;
+			start.RedirectStandardOutput = true;
+			start.RedirectStandardError = true;
+			Process process = Process.Start(start);
+			// The stand-in prints its first line once it listens.
+			process.StandardOutput.ReadLine();
+			return process;
 		}
 
 		private static string FindRepo(string folder)
@@ -51,13 +61,18 @@ namespace Tests
 		public static void Database(string name, params string[] batches)
 		{
 			File.WriteAllBytes(Path.Combine(Data, name + ".db"), new byte[0]);
-			using (SqlConnection conn = new SqlConnection(ConnectionString(name)))
+			foreach (string sql in batches)
+			{
+				Execute(name, sql);
+			}
+		}
+
+		public static void Execute(string database, string sql)
+		{
+			using (SqlConnection conn = new SqlConnection(ConnectionString(database)))
 			{
 				conn.Open();
-				foreach (string sql in batches)
-				{
-					new SqlCommand(sql, conn).ExecuteNonQuery();
-				}
+				new SqlCommand(sql, conn).ExecuteNonQuery();
 			}
 		}
 
