@@ -199,8 +199,7 @@ namespace Tests
 			Call(main, "treeLeft_DoubleClick");
 			tree.SelectedNode = tree.Nodes[0];
 			Call(main, "treeLeft_DoubleClick");
-			Assert.Equal(new object[] { "shop_orders" }, new[] { list.Items[0].ToString() });
-			Assert.Single(list.Items);
+			Assert.Equal("shop_orders", Assert.Single(list.Items).ToString());
 			list.SelectedIndex = 0;
 			Call(main, "listTable_DoubleClick");
 			Assert.Empty(list.Items);
