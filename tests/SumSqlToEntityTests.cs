@@ -28,7 +28,7 @@ namespace Tests
 		{
 			if (!created)
 			{
-				Server.Database("shop", "CREATE TABLE orders(id INTEGER PRIMARY KEY AUTOINCREMENT, name nvarchar(50), qty int);"
+				Server.Database("shop", "CREATE TABLE orders(id INTEGER PRIMARY KEY AUTOINCREMENT, name nvarchar(50), qty int, price decimal(18,2));"
 					+ " CREATE TABLE goods(code nvarchar(10) PRIMARY KEY, title nvarchar(50));"
 					+ " CREATE TABLE lines(order_id int, line int, PRIMARY KEY(order_id, line)); CREATE TABLE notes(body ntext);"
 					+ " INSERT INTO orders(name, qty) VALUES ('tea', 2)");
@@ -275,15 +275,15 @@ namespace Tests
 			Generate();
 			string use = "public static class Use { public static string Run(string cs) {"
 				+ " NSun.DBQuery<Model.OrdersInfo> query = new NSun.DBQuery<Model.OrdersInfo>(NSun.SunDBType.Sqlserver, cs);"
-				+ " Model.OrdersInfo order = new Model.OrdersInfo(); order.name = \"c1\"; order.qty = 4;"
+				+ " Model.OrdersInfo order = new Model.OrdersInfo(); order.name = \"c1\"; order.qty = 4; order.price = 2.25;"
 				+ " int id = query.SaveReturnIDEntity(Model.Shop.orders, order);"
-				+ " return query.SelectToEntity(Model.Shop.orders, id).name + query.SelectToEntity(Model.Shop.orders, id).qty; } }";
+				+ " Model.OrdersInfo read = query.SelectToEntity(Model.Shop.orders, id); return read.name + read.qty + \" \" + read.price.ToString(System.Globalization.CultureInfo.InvariantCulture); } }";
 			CompilerParameters options = new CompilerParameters(new[] { "System.dll", "System.Data.dll", typeof(NSun.EntityAbstract).Assembly.Location, typeof(NBearLite.IQueryTable).Assembly.Location });
 			options.OutputAssembly = Path.Combine(folder, "Generated.dll");
 			CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(options, File.ReadAllText("generated/shop/ShopInfo.cs"), File.ReadAllText("generated/shop/Shop.cs"), use);
 			Assert.Empty(results.Errors);
 			object read = results.CompiledAssembly.GetType("Use").GetMethod("Run").Invoke(null, new object[] { Server.ConnectionString("shop") });
-			Assert.Equal("c14", read);
+			Assert.Equal("c14 2.25", read);
 		}
 	}
 }

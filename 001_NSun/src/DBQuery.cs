@@ -1181,7 +1181,7 @@ namespace NSun
 					}
 				}
 			}
-			// Returns an empty dictionary here, unlike GetKeyColumn, so ContainsKey is always safe
+			// Returns an empty dictionary here, as GetKeyColumn does, so ContainsKey is always safe
 			// to call on the result.
 			return new Dictionary<string, QueryColumn>();
 		}

@@ -41,9 +41,14 @@ namespace NSun
 						{
 							if (dt.Rows[i][j] != DBNull.Value)
 							{
-								// The cell value is assigned as is, so the column type must
-								// already fit the property type, or SetValue throws.
-								pi.SetValue(t, dt.Rows[i][j], null);
+								// A cell that does not already fit the property type is converted
+								// to it, such as a decimal column into a double property.
+								object value = dt.Rows[i][j];
+								if (!pi.PropertyType.IsInstanceOfType(value))
+								{
+									value = Convert.ChangeType(value, pi.PropertyType);
+								}
+								pi.SetValue(t, value, null);
 							}
 							else
 							{
