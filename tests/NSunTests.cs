@@ -198,6 +198,8 @@ namespace Tests
 			Assert.Equal(3, order.qty);
 			DataTable back = DataTableExtensions.ConvertToDataSet<OrdersInfo>(new List<OrdersInfo> { order });
 			Assert.Equal(3, back.Rows[0]["qty"]);
+			DataTable nullable = DataTableExtensions.ConvertToDataSet(new List<KeyValuePair<string, int?>> { new KeyValuePair<string, int?>("a", null), new KeyValuePair<string, int?>("b", 2) });
+			Assert.Equal(new object[] { System.DBNull.Value, 2 }, new[] { nullable.Rows[0]["Value"], nullable.Rows[1]["Value"] });
 			Assert.Null(DataTableExtensions.ConvertToDataSet<OrdersInfo>(new List<OrdersInfo>()));
 			Assert.Null(DataTableExtensions.ConvertToDataSet<OrdersInfo>(null));
 		}

@@ -106,14 +106,14 @@ namespace NSun
 					// instance property, named after it.
 					if (dt.Columns[name] == null)
 					{
-						// A Nullable<> property type makes DataColumn throw, because DataColumn
-						// does not accept it.
-						column = new DataColumn(name, pi.PropertyType);
+						// DataColumn does not accept a Nullable<> type, so such a property gets a
+						// column of its underlying type.
+						column = new DataColumn(name, Nullable.GetUnderlyingType(pi.PropertyType) ?? pi.PropertyType);
 						dt.Columns.Add(column);
 					}
 
-					// A null property value is stored as null here.
-					row[name] = pi.GetValue(t, null);
+					// A null property value is stored as DBNull.
+					row[name] = pi.GetValue(t, null) ?? DBNull.Value;
 				}
 
 				dt.Rows.Add(row);
