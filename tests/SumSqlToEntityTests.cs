@@ -28,15 +28,15 @@ namespace Tests
 		{
 			if (!created)
 			{
-				Server.Database("shop", "CREATE TABLE orders(id INTEGER PRIMARY KEY AUTOINCREMENT, name nvarchar(50), qty int, price decimal(18,2));"
+				Server.Database("shop", "CREATE TABLE orders(id INTEGER PRIMARY KEY AUTOINCREMENT, name nvarchar(50), qty int, price decimal(18,2), stock bigint);"
 					+ " CREATE TABLE goods(code nvarchar(10) PRIMARY KEY, title nvarchar(50));"
-					+ " CREATE TABLE lines(order_id int, line int, PRIMARY KEY(order_id, line)); CREATE TABLE notes(body ntext);"
+					+ " CREATE TABLE lines(order_id int, line int, PRIMARY KEY(order_id, line)); CREATE TABLE notes(body ntext); CREATE TABLE [group](id int);"
 					+ " INSERT INTO orders(name, qty) VALUES ('tea', 2)");
 				created = true;
 			}
 			Directory.CreateDirectory(folder);
 			Environment.CurrentDirectory = folder;
-			File.WriteAllText("config.xml", File.ReadAllText(Path.Combine(Server.Repo, "002_SumSqlToEntity/config.xml")).Replace(">localhost<", ">localhost,14330<"));
+			File.WriteAllText("config.xml", File.ReadAllText(Path.Combine(Server.Repo, "002_SumSqlToEntity/config.xml")).Replace(">localhost<", ">localhost,14330<").Replace("<pwd>sa<", "<pwd>s&amp;a<"));
 		}
 
 		public void Dispose()
@@ -117,7 +117,7 @@ namespace Tests
 				login = new[] { form.Text, Get<TextBox>(form, "txtServer").Text, Get<TextBox>(form, "txtUid").Text, Get<TextBox>(form, "txtPwd").Text };
 				form.Close();
 			});
-			Assert.Equal(new[] { "登录服务器", "localhost,14330", "sa", "sa" }, login);
+			Assert.Equal(new[] { "登录服务器", "localhost,14330", "sa", "s&a" }, login);
 			Assert.Equal("out", Get<TextBox>(main, "txtPath").Text);
 			Assert.Equal("Model", Get<TextBox>(main, "txtNamespace").Text);
 		}
@@ -127,7 +127,7 @@ namespace Tests
 		{
 			Dialogs(main.Show, delegate(Form form)
 			{
-				Get<TextBox>(form, "txtUid").Text = "tester";
+				Get<TextBox>(form, "txtUid").Text = "t&<r";
 				LogIn(form);
 			});
 			TreeNode server = Get<TreeView>(main, "treeLeft").Nodes[0];
@@ -141,11 +141,13 @@ namespace Tests
 			Assert.Equal(new[] { "nsun", "shop" }, names);
 			XmlDocument config = new XmlDocument();
 			config.Load("config.xml");
-			Assert.Equal("tester", config.SelectSingleNode("root/uid").InnerXml);
+			Assert.Equal("t&<r", config.SelectSingleNode("root/uid").InnerText);
 		}
 
-		[Fact]
-		public void A2_AServerWithNoUserDatabaseGivesConnectionFailed()
+		[Theory]
+		[InlineData("localhost,14331")]
+		[InlineData("localhost,14339")]
+		public void A2_AServerWithNoUserDatabaseOrNoServerGivesConnectionFailed(string address)
 		{
 			Process empty = Server.Start(14331, Path.Combine(folder, "empty"));
 			string message = null;
@@ -153,7 +155,7 @@ namespace Tests
 			{
 				Dialogs(main.Show, delegate(Form form)
 				{
-					Get<TextBox>(form, "txtServer").Text = "localhost,14331";
+					Get<TextBox>(form, "txtServer").Text = address;
 					LogIn(form);
 				}, delegate(Form box)
 				{
@@ -184,7 +186,7 @@ namespace Tests
 			{
 				names.Add(node.Text);
 			}
-			Assert.Equal(new[] { "orders", "goods", "lines", "notes" }, names);
+			Assert.Equal(new[] { "orders", "goods", "lines", "notes", "group" }, names);
 		}
 
 		[Fact]
@@ -208,7 +210,9 @@ namespace Tests
 		[Fact]
 		public void A5_OpenTableFillsTheGridWithItsRows()
 		{
-			Table("shop", "orders");
+			// A right-click on orders while goods is selected.
+			TreeNode orders = Table("shop", "goods").Parent.Nodes["datatable_orders"];
+			typeof(TreeView).GetMethod("OnNodeMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Get<TreeView>(main, "treeLeft"), new object[] { new TreeNodeMouseClickEventArgs(orders, MouseButtons.Right, 1, 0, 0) });
 			Call(main, "openTable_Click");
 			DataTable rows = (DataTable)Get<DataGridView>(main, "dgvMain").DataSource;
 			Assert.Equal("tea", rows.Rows[0]["name"]);
@@ -275,15 +279,15 @@ namespace Tests
 			Generate();
 			string use = "public static class Use { public static string Run(string cs) {"
 				+ " NSun.DBQuery<Model.OrdersInfo> query = new NSun.DBQuery<Model.OrdersInfo>(NSun.SunDBType.Sqlserver, cs);"
-				+ " Model.OrdersInfo order = new Model.OrdersInfo(); order.name = \"c1\"; order.qty = 4; order.price = 2.25;"
+				+ " Model.OrdersInfo order = new Model.OrdersInfo(); order.name = \"c1\"; order.qty = 4; order.price = 2.25m; order.stock = 3000000000;"
 				+ " int id = query.SaveReturnIDEntity(Model.Shop.orders, order);"
-				+ " Model.OrdersInfo read = query.SelectToEntity(Model.Shop.orders, id); return read.name + read.qty + \" \" + read.price.ToString(System.Globalization.CultureInfo.InvariantCulture); } }";
+				+ " Model.OrdersInfo read = query.SelectToEntity(Model.Shop.orders, id); return read.name + read.qty + \" \" + read.price.ToString(System.Globalization.CultureInfo.InvariantCulture) + \" \" + read.stock; } }";
 			CompilerParameters options = new CompilerParameters(new[] { "System.dll", "System.Data.dll", typeof(NSun.EntityAbstract).Assembly.Location, typeof(NBearLite.IQueryTable).Assembly.Location });
 			options.OutputAssembly = Path.Combine(folder, "Generated.dll");
 			CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(options, File.ReadAllText("generated/shop/ShopInfo.cs"), File.ReadAllText("generated/shop/Shop.cs"), use);
 			Assert.Empty(results.Errors);
 			object read = results.CompiledAssembly.GetType("Use").GetMethod("Run").Invoke(null, new object[] { Server.ConnectionString("shop") });
-			Assert.Equal("c14 2.25", read);
+			Assert.Equal("c14 2.25 3000000000", read);
 		}
 	}
 }

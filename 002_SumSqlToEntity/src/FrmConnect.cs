@@ -25,9 +25,17 @@ namespace SumSqlToEntity
 
         private void btnOk_Click(object sender, EventArgs e)
         {
-            data = GetData();
-            // Zero rows counts as a failed login. A server that holds only the four excluded
-            // system databases also ends up here.
+            try
+            {
+                data = GetData();
+            }
+            catch (SqlException)
+            {
+                data = new DataTable();
+            }
+            // Zero rows counts as a failed login, and so does a login or server that SqlClient
+            // refuses. A server that holds only the four excluded system databases also ends up
+            // here.
             if (data.Rows.Count == 0)
             {
                 MessageBox.Show("连接失败！");
@@ -36,9 +44,9 @@ namespace SumSqlToEntity
             {
                 // The login is written back only after the query returns rows, so config.xml keeps
                 // the last login that listed any databases.
-                xml.SelectSingleNode("root/server").InnerXml = txtServer.Text;
-                xml.SelectSingleNode("root/uid").InnerXml = txtUid.Text;
-                xml.SelectSingleNode("root/pwd").InnerXml = txtPwd.Text;
+                xml.SelectSingleNode("root/server").InnerText = txtServer.Text;
+                xml.SelectSingleNode("root/uid").InnerText = txtUid.Text;
+                xml.SelectSingleNode("root/pwd").InnerText = txtPwd.Text;
                 
                 xml.Save("config.xml");
             }
@@ -68,9 +76,9 @@ namespace SumSqlToEntity
         private void FrmConnect_Load(object sender, EventArgs e)
         {
             // Assumes root/server, root/uid and root/pwd all exist. A missing node throws here.
-            txtServer.Text = xml.SelectSingleNode("root/server").InnerXml;
-            txtUid.Text = xml.SelectSingleNode("root/uid").InnerXml;
-            txtPwd.Text = xml.SelectSingleNode("root/pwd").InnerXml;
+            txtServer.Text = xml.SelectSingleNode("root/server").InnerText;
+            txtUid.Text = xml.SelectSingleNode("root/uid").InnerText;
+            txtPwd.Text = xml.SelectSingleNode("root/pwd").InnerText;
         }
     }
 }

@@ -156,6 +156,7 @@ namespace SumSqlToEntity
             this.treeLeft.TabIndex = 0;
             this.treeLeft.BeforeExpand += new System.Windows.Forms.TreeViewCancelEventHandler(this.treeLeft_BeforeExpand);
             this.treeLeft.DoubleClick += new System.EventHandler(this.treeLeft_DoubleClick);
+            this.treeLeft.NodeMouseClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this.treeLeft_NodeMouseClick);
             // 
             // pnlLeftTop
             // 

@@ -30,8 +30,8 @@ namespace SumSqlToEntity
             // The connect dialog runs before the text boxes are filled, and server, uid and pwd
             // stay empty until it returns OK.
             btnConnect_Click(null, null);
-            this.txtNamespace.Text = xml.SelectSingleNode("root/namespace").InnerXml;
-            this.txtPath.Text = xml.SelectSingleNode("root/path").InnerXml;
+            this.txtNamespace.Text = xml.SelectSingleNode("root/namespace").InnerText;
+            this.txtPath.Text = xml.SelectSingleNode("root/path").InnerText;
         }
         //设置treeView的数据
         private void SetTreeData(DataTable dt)
@@ -103,12 +103,12 @@ namespace SumSqlToEntity
         {
             // The current path and namespace are written back to config.xml and copied into
             // NBase.AppSettings together with the connection values.
-            xml.SelectSingleNode("root/path").InnerXml = this.txtPath.Text;
-            xml.SelectSingleNode("root/namespace").InnerXml = this.txtNamespace.Text;
+            xml.SelectSingleNode("root/path").InnerText = this.txtPath.Text;
+            xml.SelectSingleNode("root/namespace").InnerText = this.txtNamespace.Text;
             xml.Save("config.xml");
-            NBase.AppSettings.Set("server", xml.SelectSingleNode("root/server").InnerXml);
-            NBase.AppSettings.Set("uid", xml.SelectSingleNode("root/uid").InnerXml);
-            NBase.AppSettings.Set("pwd", xml.SelectSingleNode("root/pwd").InnerXml);
+            NBase.AppSettings.Set("server", xml.SelectSingleNode("root/server").InnerText);
+            NBase.AppSettings.Set("uid", xml.SelectSingleNode("root/uid").InnerText);
+            NBase.AppSettings.Set("pwd", xml.SelectSingleNode("root/pwd").InnerText);
             NBase.AppSettings.Set("path", this.txtPath.Text);
             NBase.AppSettings.Set("namespace", this.txtNamespace.Text);
         }
@@ -174,6 +174,15 @@ namespace SumSqlToEntity
             this.dgvMain.DataSource = GetTable(database, table);
         }
 
+        private void treeLeft_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
+        {
+            // A right-click selects its node too, so the table's context menu acts on that table.
+            if (e.Button == MouseButtons.Right)
+            {
+                this.treeLeft.SelectedNode = e.Node;
+            }
+        }
+
         private void treeLeft_DoubleClick(object sender, EventArgs e)
         {
             bool isHave = false;
@@ -213,9 +222,9 @@ namespace SumSqlToEntity
                 //将数据库的表显示在treeView上
                 SetTreeData(frm.Data);
                 //保存用户名等到字段中
-                server = xml.SelectSingleNode("root/server").InnerXml;
-                uid = xml.SelectSingleNode("root/uid").InnerXml;
-                pwd = xml.SelectSingleNode("root/pwd").InnerXml;
+                server = xml.SelectSingleNode("root/server").InnerText;
+                uid = xml.SelectSingleNode("root/uid").InnerText;
+                pwd = xml.SelectSingleNode("root/pwd").InnerText;
                 //清空原有listbox的数据
                 this.listTable.Items.Clear();
             }

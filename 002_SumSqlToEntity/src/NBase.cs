@@ -58,8 +58,9 @@ namespace SumSqlToEntity
             builder.Password = pwd ?? "";
             string connString = builder.ConnectionString;
             // TOP 0 returns no rows. FillSchema reads only column names, types, the primary key
-            // and identity flags.
-            string sqlString = "SELECT TOP 0 * FROM " + table;
+            // and identity flags. The name is bracketed, as in FrmMain.GetTable, so a name with a
+            // space or a reserved word still parses.
+            string sqlString = "SELECT TOP 0 * FROM [" + table.Replace("]", "]]") + "]";
 
             using (SqlConnection conn = new SqlConnection(connString))
             {
@@ -91,8 +92,8 @@ namespace SumSqlToEntity
         }
 
         /// <summary>
-        /// Maps CLR type names to C# keywords. Int16 and Int64 also become int, and Decimal becomes
-        /// double. Unlisted names such as DateTime or Guid are returned unchanged.
+        /// Maps CLR type names to C# keywords. Int16 also becomes int. Unlisted names such as
+        /// DateTime or Guid are returned unchanged.
         /// </summary>
         protected string GetType(string type)
         {
@@ -100,8 +101,10 @@ namespace SumSqlToEntity
             {
                 case "Int16":
                 case "Int32":
-                case "Int64":
                     type = "int";
+                    break;
+                case "Int64":
+                    type = "long";
                     break;
                 case "String":
                     type = "string";
@@ -110,6 +113,8 @@ namespace SumSqlToEntity
                     type = "bool";
                     break;
                 case "Decimal":
+                    type = "decimal";
+                    break;
                 case "Double":
                     type = "double";
                     break;
@@ -121,8 +126,8 @@ namespace SumSqlToEntity
         }
 
         /// <summary>
-        /// Int32 gives System.Data.DbType.Int32. Byte[] has no DbType member of that name, so it
-        /// maps to Binary.
+        /// Int32 gives System.Data.DbType.Int32. Byte[] and TimeSpan have no DbType member of that
+        /// name, so they map to Binary and Time.
         /// </summary>
         protected string GetDbType(string type)
         {
@@ -130,6 +135,9 @@ namespace SumSqlToEntity
             {
                 case "Byte[]":
                     type = "System.Data.DbType.Binary";
+                    break;
+                case "TimeSpan":
+                    type = "System.Data.DbType.Time";
                     break;
                 default:
                     type = "System.Data.DbType." + type;
