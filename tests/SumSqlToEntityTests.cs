@@ -36,7 +36,7 @@ namespace Tests
 			}
 			Directory.CreateDirectory(folder);
 			Environment.CurrentDirectory = folder;
-			File.WriteAllText("config.xml", File.ReadAllText(Path.Combine(Server.Repo, "002_SumSqlToEntity/config.xml")).Replace(">localhost<", ">localhost,14330<").Replace("<pwd>sa<", "<pwd>s&amp;a<"));
+			File.WriteAllText("config.xml", File.ReadAllText(Path.Combine(Server.Repo, "SumSqlToEntity/config.xml")).Replace(">localhost<", ">localhost,14330<").Replace("<pwd>sa<", "<pwd>s&amp;a<"));
 		}
 
 		public void Dispose()
