@@ -54,7 +54,7 @@ namespace SumSqlToEntity
 
         private DataTable GetData()
         {
-            DataTable d = new DataTable();
+            DataTable dt = new DataTable();
             SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
             builder.DataSource = txtServer.Text;
             // Connects to master to read sysdatabases. The four system databases are filtered out
@@ -67,10 +67,10 @@ namespace SumSqlToEntity
 
             using (SqlConnection conn = new SqlConnection(connString))
             {
-                SqlDataAdapter m = new SqlDataAdapter(sqlString, conn);
-                m.Fill(d);
+                SqlDataAdapter sda = new SqlDataAdapter(sqlString, conn);
+                sda.Fill(dt);
             }
-            return d;
+            return dt;
         }
 
         private void FrmConnect_Load(object sender, EventArgs e)

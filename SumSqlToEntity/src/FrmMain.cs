@@ -45,8 +45,8 @@ namespace SumSqlToEntity
                 // Placeholder child so the node shows an expand arrow before its tables are
                 // loaded; treeLeft_BeforeExpand replaces it, and it relies on this exact text
                 // "temp".
-                TreeNode root = new TreeNode("temp");
-                tn.Nodes.Add(root);
+                TreeNode temp = new TreeNode("temp");
+                tn.Nodes.Add(temp);
                 node.Nodes.Add(tn);
             }
             treeLeft.Nodes.Add(node);

@@ -17,11 +17,11 @@ namespace SumSqlToEntity
         private string uid;
         private string pwd;
         private string path;
-        private string name;
+        private string nameSpace;
 
-        public string Name
+        public string Namespace
         {
-            get { return name; }
+            get { return nameSpace; }
         }
         public string Server
         {
@@ -44,12 +44,12 @@ namespace SumSqlToEntity
             uid = AppSettings["uid"];
             pwd = AppSettings["pwd"];
             path = AppSettings["path"];
-            name = AppSettings["namespace"];
+            nameSpace = AppSettings["namespace"];
         }
 
         protected DataTable GetData(string database, string table)
         {
-            DataSet d = new DataSet();
+            DataSet ds = new DataSet();
             SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
             // Missing settings are passed as empty strings rather than null.
             builder.DataSource = server ?? "";
@@ -64,11 +64,11 @@ namespace SumSqlToEntity
 
             using (SqlConnection conn = new SqlConnection(connString))
             {
-                SqlDataAdapter a = new SqlDataAdapter(sqlString, conn);
-                a.FillSchema(d, SchemaType.Source, table);
+                SqlDataAdapter sda = new SqlDataAdapter(sqlString, conn);
+                sda.FillSchema(ds, SchemaType.Source, table);
             }
             // FillSchema adds one table named after the queried table, so index 0 is that table.
-            return d.Tables[0];
+            return ds.Tables[0];
         }
 
         protected string GetUpper(string val)

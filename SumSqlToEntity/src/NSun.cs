@@ -18,47 +18,47 @@ namespace SumSqlToEntity
             t.Append("using System.Collections.Generic;\r\n");
             t.Append("using System.Text;\r\n\r\n");
             t.Append("using NSun;\r\n\r\n");
-            t.Append("namespace " + Name + "\r\n{\r\n");
+            t.Append("namespace " + Namespace + "\r\n{\r\n");
             foreach (string n in list)
             {
-                DataTable a = this.GetData(database, n);
+                DataTable dt = this.GetData(database, n);
                 t.Append("\t/// <summary>\r\n");
                 t.Append("\t/// " + n + "实体类\r\n");
                 t.Append("\t/// </summary>\r\n");
                 t.Append("\t[Serializable]\r\n");
                 t.Append("\tpublic class " + GetUpper(n) + "Info : EntityAbstract\r\n");
                 t.Append("\t{\r\n");
-                string m = "", o = "";
-                string k = "";
+                string field = "", property = "";
+                string type = "";
                 // Fields are written in a first pass and properties in a second, so all fields
                 // come first. Both passes follow the same column order.
-                foreach (DataColumn c in a.Columns)
+                foreach (DataColumn dc in dt.Columns)
                 {
-                    m = "_" + c.ColumnName;
-                    o = c.ColumnName;
-                    k = GetType(c.DataType.Name);
-                    t.Append("\t\tprivate " + k + " " + m + ";\r\n");
+                    field = "_" + dc.ColumnName;
+                    property = dc.ColumnName;
+                    type = GetType(dc.DataType.Name);
+                    t.Append("\t\tprivate " + type + " " + field + ";\r\n");
                 }
                 t.Append("\r\n");
-                foreach (DataColumn c in a.Columns)
+                foreach (DataColumn dc in dt.Columns)
                 {
-                    m = "_" + c.ColumnName;
-                    o = c.ColumnName;
-                    k = GetType(c.DataType.Name);
+                    field = "_" + dc.ColumnName;
+                    property = dc.ColumnName;
+                    type = GetType(dc.DataType.Name);
                     // AutoIncrement is filled by FillSchema from the server's identity flag.
-                    if (c.AutoIncrement)
+                    if (dc.AutoIncrement)
                     {
                         t.Append("\t\t[UtilsAttribute(ColumnIdType.IDENTITY)]\r\n");
                     }
                     // Only the first key column is marked. Other columns of a composite key, and
                     // tables without a key, get no Primary attribute.
-                    if (a.PrimaryKey.Length > 0 && c.Equals(a.PrimaryKey[0]))
+                    if (dt.PrimaryKey.Length > 0 && dc.Equals(dt.PrimaryKey[0]))
                     {
                         t.Append("\t\t[IdEntityAttribute(IdEntityType.Primary)]\r\n");
                     }
-                    t.Append("\t\tpublic " + k + " " + o + "\r\n\t\t{\r\n");
-                    t.Append("\t\t\tset { " + m + " = value; }\r\n");
-                    t.Append("\t\t\tget { return " + m + "; }\r\n");
+                    t.Append("\t\tpublic " + type + " " + property + "\r\n\t\t{\r\n");
+                    t.Append("\t\t\tset { " + field + " = value; }\r\n");
+                    t.Append("\t\t\tget { return " + field + "; }\r\n");
                     t.Append("\t\t}\r\n\r\n");
                 }
                 t.Append("\t}\r\n\r\n");
