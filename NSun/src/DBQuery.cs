@@ -838,8 +838,7 @@ namespace NSun
 		public IList<T> SelectToIList(IQueryTable table)
 		{
 			DataTable dt = db.Select(table, new ExpressionClip[] { }).ToDataSet().Tables[0];
-			IList<T> SelectList = DataTableExtensions.DataTableToList<T>(dt);
-			return SelectList;
+			return DataTableExtensions.DataTableToList<T>(dt);
 		}
 
 		/// <summary>
@@ -850,8 +849,7 @@ namespace NSun
 		public IList<T> SelectToIList(SelectSqlSection selectsql)
 		{
 			DataTable dt = selectsql.ToDataSet().Tables[0];
-			IList<T> SelectList = DataTableExtensions.DataTableToList<T>(dt);
-			return SelectList;
+			return DataTableExtensions.DataTableToList<T>(dt);
 		}
 
 		/// <summary>
@@ -862,13 +860,8 @@ namespace NSun
 		/// <returns>泛型实体</returns>
 		public T SelectToEntity(IQueryTable table, object key)
 		{
-			// This instance is replaced by list[0] below; T still needs a public parameterless
-			// constructor here.
-			T entity = (T)typeof(T).Assembly.CreateInstance(typeof(T).FullName);
 			SelectSqlSection selectsql = db.Select(table, new ExpressionClip[] { });
 			PropertyInfo[] ptab = table.GetType().GetProperties();
-			PropertyInfo[] pt = typeof(T).GetProperties();
-			DeleteSqlSection deletesql = db.Delete(table);
 			Dictionary<string, QueryColumn> dickey = GetKeyColumn(table);
 			for (int i = 0; i < ptab.Length; i++)
 			{
@@ -882,7 +875,7 @@ namespace NSun
 
 			IList<T> list = DataTableExtensions.DataTableToList<T>(selectsql.ToDataSet().Tables[0]);
 			// A key with no matching row throws ArgumentOutOfRangeException.
-			entity = list[0];
+			T entity = list[0];
 			// Marked persisted so Save on the result updates that row.
 			entity.GetType().GetMethod("Persistence").Invoke(entity, null);
 			return entity;
@@ -895,10 +888,9 @@ namespace NSun
 		/// <returns>泛型实体</returns>
 		public T SelectToEntity(SelectSqlSection selectsql)
 		{
-			T entity = (T)typeof(T).Assembly.CreateInstance(typeof(T).FullName);
 			IList<T> list = DataTableExtensions.DataTableToList<T>(selectsql.ToDataSet().Tables[0]);
 			// Only the first row is used; an empty result throws.
-			entity = list[0];
+			T entity = list[0];
 			entity.GetType().GetMethod("Persistence").Invoke(entity, null);
 			return entity;
 		}
@@ -910,8 +902,7 @@ namespace NSun
 		/// <returns>DataTable表实体</returns>
 		public DataTable SelectToDataTable(IQueryTable table)
 		{
-			DataTable dr = db.Select(table, new ExpressionClip[] { }).ToDataSet().Tables[0];
-			return dr;
+			return db.Select(table, new ExpressionClip[] { }).ToDataSet().Tables[0];
 		}
 
 		/// <summary>
@@ -921,8 +912,7 @@ namespace NSun
 		/// <returns>DataTable表实体</returns>
 		public DataTable SelectToDataTable(SelectSqlSection selectsql)
 		{
-			DataTable dr = selectsql.ToDataSet().Tables[0];
-			return dr;
+			return selectsql.ToDataSet().Tables[0];
 		}
 
 		/// <summary>
@@ -988,8 +978,7 @@ namespace NSun
 			// The total runs as its own full query before the paged one, so rows added in between
 			// can make the two disagree.
 			countpage = db.Select(table, new ExpressionClip[] { }).ToDataSet().Tables[0].Rows.Count;
-			DataTable dt = db.Select(table, new ExpressionClip[] { }).SetSelectRange(pagesize, pages, identity).ToDataSet().Tables[0];
-			return dt;
+			return db.Select(table, new ExpressionClip[] { }).SetSelectRange(pagesize, pages, identity).ToDataSet().Tables[0];
 		}
 
 		/// <summary>
@@ -1021,8 +1010,7 @@ namespace NSun
 			countpage = selectsql.ToDataSet().Tables[0].Rows.Count;
 			// SetSelectRange changes selectsql itself, so reusing the section afterwards keeps the
 			// range.
-			DataTable dt = selectsql.SetSelectRange(pagesize, pages, identity).ToDataSet().Tables[0];
-			return dt;
+			return selectsql.SetSelectRange(pagesize, pages, identity).ToDataSet().Tables[0];
 		}
 
 		/// <summary>
@@ -1034,8 +1022,6 @@ namespace NSun
 		/// <returns>IList列表实体</returns>
 		public IList<T> SelectPageToList(IQueryTable table, int pagesize, int pages)
 		{
-			PropertyInfo[] ptab = table.GetType().GetProperties();
-			PropertyInfo[] pt = typeof(T).GetProperties();
 			Dictionary<string, QueryColumn> key = GetKeyColumn(table);
 			IEnumerator idkey = key.Values.GetEnumerator();
 			QueryColumn identity = null;
@@ -1057,8 +1043,6 @@ namespace NSun
 		/// <returns>IList列表实体</returns>
 		public IList<T> SelectPageToList(IQueryTable table, int pagesize, int pages, out int countpage)
 		{
-			PropertyInfo[] ptab = table.GetType().GetProperties();
-			PropertyInfo[] pt = typeof(T).GetProperties();
 			Dictionary<string, QueryColumn> key = GetKeyColumn(table);
 			IEnumerator idkey = key.Values.GetEnumerator();
 			QueryColumn identity = null;
@@ -1068,8 +1052,7 @@ namespace NSun
 			}
 			// Every row is loaded just to count it; a separate query then fetches the page.
 			countpage = db.Select(table, new ExpressionClip[] { }).ToDataSet().Tables[0].Rows.Count;
-			IList<T> list = DataTableExtensions.DataTableToList<T>(db.Select(table, new ExpressionClip[] { }).SetSelectRange(pagesize, pages, identity).ToDataSet().Tables[0]);
-			return list;
+			return DataTableExtensions.DataTableToList<T>(db.Select(table, new ExpressionClip[] { }).SetSelectRange(pagesize, pages, identity).ToDataSet().Tables[0]);
 		}
 
 		/// <summary>
@@ -1098,8 +1081,7 @@ namespace NSun
 		{
 			// Must run before SetSelectRange, which narrows the section to one page.
 			countpage = selectsql.ToDataSet().Tables[0].Rows.Count;
-			IList<T> list = DataTableExtensions.DataTableToList<T>(selectsql.SetSelectRange(pagesize, pages, identity).ToDataSet().Tables[0]);
-			return list;
+			return DataTableExtensions.DataTableToList<T>(selectsql.SetSelectRange(pagesize, pages, identity).ToDataSet().Tables[0]);
 		}
 
 		/// <summary>

@@ -85,7 +85,7 @@ namespace NSun
 			DataColumn column;
 			DataRow row;
 
-			System.Reflection.PropertyInfo[] myPropertyInfo = typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance);
+			PropertyInfo[] myPropertyInfo = typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance);
 
 			foreach (T t in list)
 			{
